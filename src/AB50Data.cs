@@ -163,7 +163,7 @@ namespace WPFExcelReport {
                     {
                        dsRow = GetABFOLGE(dsRow, dwPOS);
                        dsRow = GetABAUFM(dsRow, dwPOS);
-                       string strAUFKILFD = dwPOS["ABPAUFKRS"].ToString().Trim() + dwPOS["ABPAUFLFD"].ToString().Trim() + dwPOS["ABPAUFLFD"].ToString().Trim();
+                       string strAUFKILFD = dwPOS["ABPAUFKRS"].ToString().Trim() + dwPOS["ABPAUFLFD"].ToString().Trim() + dwPOS["ABPAUFPOS"].ToString().Trim();
                         dwPOS["REMARK"]=GetCommentsFromTXTIND("ABP", strAUFKILFD);
                         Tracer.Speak("生产单：" + strAUFKILFD + "注意：" + dwPOS["REMARK"].ToString());
                     }
@@ -256,7 +256,6 @@ namespace WPFExcelReport {
                             orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABAUFM["ABPAUFLFD"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFPOS"].ToString();
                             dsResult = Connect2Proxy(orlReadCommand);
-                            dsResult = new DataSet();
                             if (dsResult.Tables.Count > 0)
                             {
                                 foreach (DataRow dwBreak in dsResult.Tables[0].Rows)
@@ -275,7 +274,6 @@ namespace WPFExcelReport {
                                         orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwBreak["ABPAUFLFD"].ToString();
                                         orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwBreak["ABPAUFPOS"].ToString();
                                         dsResult = Connect2Proxy(orlReadCommand);
-                                        dsResult = new DataSet();
                                         if (dsResult.Tables.Count > 0)
                                         {
                                             foreach (DataRow dwBreak1 in dsResult.Tables[0].Rows)
