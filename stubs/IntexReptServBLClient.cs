@@ -47,7 +47,7 @@ namespace WPFExcelReport
                 {
                     foreach (DataColumn column in answer.Columns)
                     {
-                        if (column.DataType == typeof(string) && dr[column] is string text)
+                        if (dr[column] is string text)
                         {
                             dr[column] = Encoding.GetEncoding("ISO-8859-1").GetString(Encoding.GetEncoding("gb2312").GetBytes(text));
                         }
