@@ -227,7 +227,7 @@ namespace WPFExcelReport
 
             DataSet dsResultLocal = new DataSet();
 
-            dsResultLocal = m_Data.BuildAB50Data(dsResultLocal, dwABPOS);  //查询
+            dsResultLocal = m_Data.BuildAB50Data(dsResultLocal, ABPOSREC);  //查询
             // These keys must be in dicParamater before AB50Data and AB50Report are constructed
             // from it.
             dicParamater["ABPAUFKRS"] = dwABPOS["ABPAUFKRS"].ToString();

@@ -192,7 +192,7 @@ namespace WPFExcelReport {
             string TableName = "ABAUFM";
             try {
                 orlReadCommand = OracleDB.CreateCommand();
-                orlReadCommand.CommandText = @"select a.abaaufkrs,a.abaauflfd,a.abaaufpos,ABPAUFKRS,ABPAUFLFD,ABPAUFPOS,  b.abpwakz,b.ABPART,b.ABPVAR,b.ABPFARBE,'' as USAGE,'' as FABRIC  from abaufm a,abpos b where a.abamandant = b.abpmandant  AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS  and ABAAPOS>'0001' AND  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABPAUFPOS=:ABAAUFPOS";
+                orlReadCommand.CommandText = @"select a.abaaufkrs,a.abaauflfd,a.abaaufpos,ABPAUFKRS,ABPAUFLFD,ABPAUFPOS,  b.abpwakz,b.ABPART,b.ABPVAR,b.ABPFARBE,'' as USAGE,'' as FABRIC  from abaufm a,abpos b where a.abamandant = b.abpmandant  AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS  and ABAAPOS>'0001' AND  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABAAUFPOS=:ABAAUFPOS";
                 orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwABPOS["ABPAUFKRS"].ToString();
                 orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABPOS["ABPAUFLFD"].ToString();
                 orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwABPOS["ABPAUFPOS"].ToString();
@@ -227,7 +227,7 @@ namespace WPFExcelReport {
                         else if (dwABAUFM["ABPWAKZ"].ToString() == "K")
                         {
                             orlReadCommand = OracleDB.CreateCommand();
-                            orlReadCommand.CommandText = @"select a.abaaufkrs,a.abaauflfd,a.abaaufpos,b.abpaufkrs,b.abpauflfd,b.abpaufpos,  b.abpwakz,b.ABPART,b.ABPVAR,b.ABPFARBE,'' as usage,'' as fabric  from abaufm a,abpos b where a.abamandant = b.abpmandant  AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS  and ABAAPOS>'0001' AND  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABPAUFPOS=:ABAAUFPOS";
+                            orlReadCommand.CommandText = @"select a.abaaufkrs,a.abaauflfd,a.abaaufpos,b.abpaufkrs,b.abpauflfd,b.abpaufpos,  b.abpwakz,b.ABPART,b.ABPVAR,b.ABPFARBE,'' as usage,'' as fabric  from abaufm a,abpos b where a.abamandant = b.abpmandant  AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS  and ABAAPOS>'0001' AND  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABAAUFPOS=:ABAAUFPOS";
                             orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFKRS"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABAUFM["ABPAUFLFD"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFPOS"].ToString();
@@ -251,7 +251,7 @@ namespace WPFExcelReport {
                         else if (dwABAUFM["ABPWAKZ"].ToString() == "G")
                         {
                             orlReadCommand = OracleDB.CreateCommand();
-                            orlReadCommand.CommandText = @"select a.abaaufkrs,a.abaauflfd,a.abaaufpos,b.abpaufkrs,b.abpauflfd,b.abpaufpos,  b.abpwakz,b.ABPART,b.ABPVAR,b.ABPFARBE,'' as usage,'' as fabric  from abaufm a,abpos b where a.abamandant = b.abpmandant  AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS  and ABAAPOS>'0001' AND  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABPAUFPOS=:ABAAUFPOS";
+                            orlReadCommand.CommandText = @"select a.abaaufkrs,a.abaauflfd,a.abaaufpos,b.abpaufkrs,b.abpauflfd,b.abpaufpos,  b.abpwakz,b.ABPART,b.ABPVAR,b.ABPFARBE,'' as usage,'' as fabric  from abaufm a,abpos b where a.abamandant = b.abpmandant  AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS  and ABAAPOS>'0001' AND  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABAAUFPOS=:ABAAUFPOS";
                             orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFKRS"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwABAUFM["ABPAUFLFD"].ToString();
                             orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwABAUFM["ABPAUFPOS"].ToString();
@@ -269,7 +269,7 @@ namespace WPFExcelReport {
                                     else if (dwBreak["ABPWAKZ"].ToString() == "K")
                                     {
                                         orlReadCommand = OracleDB.CreateCommand();
-                                        orlReadCommand.CommandText = @"select a.abaaufkrs,a.abaauflfd,a.abaaufpos,b.abpaufkrs,b.abpauflfd,b.abpaufpos,  b.abpwakz,b.ABPART,b.ABPVAR,b.ABPFARBE,'' as usage,'' as fabric  from abaufm a,abpos b where a.abamandant = b.abpmandant  AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS  and ABAAPOS>'0001' AND  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABPAUFPOS=:ABAAUFPOS";
+                                        orlReadCommand.CommandText = @"select a.abaaufkrs,a.abaauflfd,a.abaaufpos,b.abpaufkrs,b.abpauflfd,b.abpaufpos,  b.abpwakz,b.ABPART,b.ABPVAR,b.ABPFARBE,'' as usage,'' as fabric  from abaufm a,abpos b where a.abamandant = b.abpmandant  AND ABAVKAUFKRS=ABPAUFKRS AND ABAVKAUFLFD=ABPAUFLFD AND ABAVKAUFPOS=ABPAUFPOS  and ABAAPOS>'0001' AND  ABAAUFKRS = :ABAAUFKRS AND ABAAUFLFD=:ABAAUFLFD AND ABAAUFPOS=:ABAAUFPOS";
                                         orlReadCommand.Parameters.Add("ABAAUFKRS", OracleType.NVarChar).Value = dwBreak["ABPAUFKRS"].ToString();
                                         orlReadCommand.Parameters.Add("ABAAUFLFD", OracleType.NVarChar).Value = dwBreak["ABPAUFLFD"].ToString();
                                         orlReadCommand.Parameters.Add("ABAAUFPOS", OracleType.NVarChar).Value = dwBreak["ABPAUFPOS"].ToString();

@@ -231,9 +231,9 @@ namespace WPFExcelReport
                     #region "%= 項目分類單（單頭）=%"
                     #region "% 列印日期 %"
                     this.CellName = "PRINTDATE";
-                    // Year, month and day are joined without padding or separators, so 5 March
-                    // 2024 becomes "202435". Different dates can therefore produce the same text.
-                    strCellValue = DateTime.Today.Year.ToString() + DateTime.Today.Month.ToString() + DateTime.Today.Day.ToString();
+                    // Year, month and day are joined without separators, month and day padded to
+                    // two digits, so 5 March 2024 becomes "20240305".
+                    strCellValue = DateTime.Today.Year.ToString() + DateTime.Today.Month.ToString("00") + DateTime.Today.Day.ToString("00");
                     this.exAgent.SetCellValue(CellName, strCellValue);
                     #endregion
 

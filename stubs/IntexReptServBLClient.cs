@@ -19,7 +19,8 @@ namespace WPFExcelReport
 
         /// <summary>
         /// Answers with a copy of the rows of the first served table in the SQL's FROM list whose
-        /// column named like each parameter equals its value (trimmed), or none for RowNum&lt;1.
+        /// column that the SQL compares with each parameter equals its value (trimmed), or none
+        /// for RowNum&lt;1.
         /// Text comes back as the site's Oracle client hands it over: GB2312 bytes, one Latin-1
         /// character a byte.
         /// </summary>
@@ -39,7 +40,8 @@ namespace WPFExcelReport
                     bool matches = !noRows;
                     foreach (KeyValuePair<string, object> parameter in parameters)
                     {
-                        matches = matches && dr[parameter.Key].ToString().Trim() == parameter.Value.ToString().Trim();
+                        string column = Regex.Match(sql, @"(\w+)\s*=\s*:" + parameter.Key + @"\b").Groups[1].Value;
+                        matches = matches && dr[column].ToString().Trim() == parameter.Value.ToString().Trim();
                     }
                     if (matches) answer.ImportRow(dr);
                 }

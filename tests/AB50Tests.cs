@@ -53,6 +53,7 @@ namespace WPFExcelReport.Tests
         [Fact]
         public void SelectingAPositionShowsItsDyeHouseUsageCommentsAndAllocation()
         {
+            // Its usage rows link to positions numbered other than 001 and are found by its own 001.
             AB50Data data = NewData(new AB50Data());
             DataRow row = OrderListRow(data, "D1", "0001", "001");
 
@@ -130,7 +131,7 @@ namespace WPFExcelReport.Tests
                 return workbook.GetSheet("D1_0001").GetRow(reference.Row).GetCell(reference.Col).StringCellValue;
             };
             DateTime today = DateTime.Today;
-            Assert.Equal(today.Year.ToString() + today.Month + today.Day, cell("PRINTDATE"));
+            Assert.Equal(today.ToString("yyyyMMdd"), cell("PRINTDATE"));
             Assert.Equal("张伟", cell("STAFF"));
             Assert.Equal("0571-86001235", cell("FAX"));
             Assert.Equal("请按期交货色牢度四级以上", cell("REMARK"));
