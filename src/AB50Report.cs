@@ -20,8 +20,8 @@ namespace WPFExcelReport
 
         private string CellName = "";
         private string CellValue = "";
-        private string ABPAUFFKRS;
-        private string ABPAUFFLFD;
+        private string ABPAUFKRS;
+        private string ABPAUFLFD;
         private string DocType;
         private string strCompany;
         private string strExcelFile;
@@ -32,11 +32,10 @@ namespace WPFExcelReport
 		public AB50Report(Dictionary<string, object> dicParamater)
             : base(dicParamater)
         {
-            // The dictionary keys ABPAUFKRS and ABPAUFLFD are read into fields whose names contain
-            // a doubled F. Every key used here must be present, otherwise the indexer throws
-            // before any report work starts.
-            this.ABPAUFFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
-            this.ABPAUFFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
+            // Every key used here must be present, otherwise the indexer throws before any report
+            // work starts.
+            this.ABPAUFKRS = dicParamater["ABPAUFKRS"].ToString().Trim();
+            this.ABPAUFLFD = dicParamater["ABPAUFLFD"].ToString().Trim();
             this.DocType = dicParamater["DocType"].ToString().Trim();
             this.strCompany = dicParamater["Company"].ToString().Trim();
             this.strExcelFile = dicParamater["ExcelFile"].ToString().Trim();
@@ -201,7 +200,7 @@ namespace WPFExcelReport
             Queue queLeftLowerSUM = new Queue();
 
             string strCellValue = "";
-            string strFactory = "";
+            string strReportFile = "";
             string strSheetName = "";
             string strArticle = "Yarn";
             string fileName = "";
@@ -222,11 +221,11 @@ namespace WPFExcelReport
                     // The new sheet's file name joins the order keys with nothing between them,
                     // and the sheet name joins them with "_". Both depend on the trimmed ABPAUFKRS
                     // and ABPAUFLFD parameters.
-                    strFactory = "C:\\obvezo.w\\Report\\" + this.ABPAUFFKRS + this.ABPAUFFLFD + ".xls";
-                    strSheetName = this.ABPAUFFKRS +"_"+ this.ABPAUFFLFD;
+                    strReportFile = "C:\\obvezo.w\\Report\\" + this.ABPAUFKRS + this.ABPAUFLFD + ".xls";
+                    strSheetName = this.ABPAUFKRS +"_"+ this.ABPAUFLFD;
                     // The sheet has to exist before any SetCellValue call, because every value
                     // below is written by named cell.
-                    this.exAgent.CreateNewSheet(strFactory, strArticle, strSheetName, "", "");
+                    this.exAgent.CreateNewSheet(strReportFile, strArticle, strSheetName, "", "");
 
                     #region "%= 項目分類單（單頭）=%"
                     #region "% 列印日期 %"
