@@ -155,7 +155,7 @@ namespace WPFExcelReport
 
                 DataRowView dr = e.AddedItems[0] as DataRowView;
 
-                dwABPOS = ((DataRowView)dr).Row;
+                dwABPOS = dr.Row;
 
                 ReloadABFOLGE(dwABPOS);
 
@@ -178,10 +178,9 @@ namespace WPFExcelReport
                 // The order number is ABPAUFKRS followed by ABPAUFLFD, for example "D1" and "0001"
                 // give "D10001".
                 OrderNumber = dwABPOS["ABPAUFKRS"].ToString() + dwABPOS["ABPAUFLFD"].ToString();
-                string docNO = dwABPOS["ABPAUFKRS"].ToString() + dwABPOS["ABPAUFLFD"].ToString();
                 // Order-level comments are keyed by AB3 plus the order number. Position remarks
                 // use ABP plus order number plus ABPAUFPOS.
-                dwABPOS["COMMENTS"] = m_Data.GetCommentsFromTXTIND("AB3", docNO);
+                dwABPOS["COMMENTS"] = m_Data.GetCommentsFromTXTIND("AB3", OrderNumber);
 
 
                 string str = dwABPOS["ABPAUFKRS"].ToString() + dwABPOS["ABPAUFLFD"].ToString() + dwABPOS["ABPAUFPOS"].ToString();

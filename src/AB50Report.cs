@@ -52,9 +52,6 @@ namespace WPFExcelReport
         {
             try
             {
-                Queue queLeftLowerSUM = new Queue();
-                queLeftLowerSUM.Clear();
-
                 // Each header row overwrites the same named cells, so if more than one row is
                 // present, only the last row's values remain.
                 foreach (DataRow dr in dtSource.Rows)
@@ -94,9 +91,6 @@ namespace WPFExcelReport
         {
             try
             {
-                Queue queLeftLowerSUM = new Queue();
-                queLeftLowerSUM.Clear();
-
                 string orderName = "ORDER";
                 string colorName = "YARN";
                 string quantityName = "QUANTITY";
@@ -197,8 +191,6 @@ namespace WPFExcelReport
         #region "%= Excel 輸出 =%"
         public void GetAB50Report(string fileType)
         {
-            Queue queLeftLowerSUM = new Queue();
-
             string strCellValue = "";
             string strReportFile = "";
             string strSheetName = "";
@@ -217,7 +209,6 @@ namespace WPFExcelReport
                     this.exAgent.Company = this.strCompany;
                     this.exAgent.strExcelFile = this.strExcelFile;
 
-                    bool IsEmptyInv = false;
                     // The new sheet's file name joins the order keys with nothing between them,
                     // and the sheet name joins them with "_". Both depend on the trimmed ABPAUFKRS
                     // and ABPAUFLFD parameters.
