@@ -202,11 +202,11 @@ namespace WPFExcelReport {
                 if (dsResult.Tables.Count > 0)
                 {
                     dsResult.Tables[0].TableName = TableName;
-                    string strWEFT="";
-                    string strWARP = "";
+                    string strUSAGE="";
+                    string strFABRIC = "";
                     
                   
-                    // strWEFT and strWARP build up across all rows with no separator, so each row
+                    // strUSAGE and strFABRIC build up across all rows with no separator, so each row
                     // gets the text collected so far and the position gets the whole of it. For
                     // example, a row with ABPART "X", colour "01" and variant "1" adds "X-01-1",
                     // and the next entry is appended straight after it.
@@ -218,10 +218,10 @@ namespace WPFExcelReport {
                         // leaves both strings unchanged.
                         if (dwABAUFM["ABPWAKZ"].ToString() == "R")
                         {
-                            strWEFT += "纬纱";
+                            strUSAGE += "纬纱";
 
-                            strWARP = strWARP + dwABAUFM["ABPART"].ToString().Trim() + "-" + dwABAUFM["ABPFARBE"].ToString().Trim() + "-" + dwABAUFM["ABPVAR"].ToString().Trim();
-                            Tracer.Speak(strWARP + "：" + strWEFT);
+                            strFABRIC = strFABRIC + dwABAUFM["ABPART"].ToString().Trim() + "-" + dwABAUFM["ABPFARBE"].ToString().Trim() + "-" + dwABAUFM["ABPVAR"].ToString().Trim();
+                            Tracer.Speak(strFABRIC + "：" + strUSAGE);
 
                         }
                         else if (dwABAUFM["ABPWAKZ"].ToString() == "K")
@@ -237,14 +237,14 @@ namespace WPFExcelReport {
                             {
                                 foreach (DataRow dwBreak in dsResult.Tables[0].Rows)
                                 {
-                                    strWEFT += "经纱"; strWARP = strWARP + dwBreak["ABPART"].ToString().Trim() + "-" + dwBreak["ABPFARBE"].ToString().Trim() + "-" + dwBreak["ABPVAR"].ToString().Trim();
-                                    Tracer.Speak(strWARP + "：" + strWEFT);
+                                    strUSAGE += "经纱"; strFABRIC = strFABRIC + dwBreak["ABPART"].ToString().Trim() + "-" + dwBreak["ABPFARBE"].ToString().Trim() + "-" + dwBreak["ABPVAR"].ToString().Trim();
+                                    Tracer.Speak(strFABRIC + "：" + strUSAGE);
                                 }
                             }
                             else
                             {
-                                strWEFT = strWEFT ?? "";
-                                strWARP = strWARP ?? "";
+                                strUSAGE = strUSAGE ?? "";
+                                strFABRIC = strFABRIC ?? "";
                             }
 
                         }
@@ -262,9 +262,9 @@ namespace WPFExcelReport {
                                 {
                                     if (dwBreak["ABPWAKZ"].ToString() == "R")
                                     {
-                                        strWEFT += "纬纱";
-                                        strWARP = strWARP + dwBreak["ABPART"].ToString().Trim() + "-" + dwBreak["ABPFARBE"].ToString().Trim() + "-" + dwBreak["ABPVAR"].ToString().Trim();
-                                        Tracer.Speak(strWARP + "：" + strWEFT); 
+                                        strUSAGE += "纬纱";
+                                        strFABRIC = strFABRIC + dwBreak["ABPART"].ToString().Trim() + "-" + dwBreak["ABPFARBE"].ToString().Trim() + "-" + dwBreak["ABPVAR"].ToString().Trim();
+                                        Tracer.Speak(strFABRIC + "：" + strUSAGE); 
                                     }
                                     else if (dwBreak["ABPWAKZ"].ToString() == "K")
                                     {
@@ -278,14 +278,14 @@ namespace WPFExcelReport {
                                         {
                                             foreach (DataRow dwBreak1 in dsResult.Tables[0].Rows)
                                             {
-                                                strWEFT += "经纱"; strWARP = strWARP + dwBreak1["ABPART"].ToString().Trim() + "-" + dwBreak1["ABPFARBE"].ToString().Trim() + "-" + dwBreak1["ABPVAR"].ToString().Trim();
-                                                Tracer.Speak(strWARP + "：" + strWEFT);
+                                                strUSAGE += "经纱"; strFABRIC = strFABRIC + dwBreak1["ABPART"].ToString().Trim() + "-" + dwBreak1["ABPFARBE"].ToString().Trim() + "-" + dwBreak1["ABPVAR"].ToString().Trim();
+                                                Tracer.Speak(strFABRIC + "：" + strUSAGE);
                                             }
                                         }
                                         else
                                         {
-                                            strWEFT = strWEFT ?? "";
-                                            strWARP = strWARP ?? "";
+                                            strUSAGE = strUSAGE ?? "";
+                                            strFABRIC = strFABRIC ?? "";
                                         }
 
                                     }
@@ -293,21 +293,21 @@ namespace WPFExcelReport {
                             }
                             else
                             {
-                                strWEFT = strWEFT ?? "";
-                                strWARP = strWARP ?? "";
+                                strUSAGE = strUSAGE ?? "";
+                                strFABRIC = strFABRIC ?? "";
                             }
                         }
                         else
                         {
-                            strWEFT = strWEFT ?? "";
-                            strWARP = strWARP ?? "";
+                            strUSAGE = strUSAGE ?? "";
+                            strFABRIC = strFABRIC ?? "";
                         }
-                        dwABAUFM["USAGE"] = strWEFT;
-                        dwABAUFM["FABRIC"] = strWARP;
+                        dwABAUFM["USAGE"] = strUSAGE;
+                        dwABAUFM["FABRIC"] = strFABRIC;
                         
                     }
-                    dwABPOS["USAGE"] = strWEFT;
-                    dwABPOS["FABRIC"] = strWARP;
+                    dwABPOS["USAGE"] = strUSAGE;
+                    dwABPOS["FABRIC"] = strFABRIC;
                 }
 
 
